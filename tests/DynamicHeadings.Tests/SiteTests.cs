@@ -68,7 +68,7 @@ namespace RenmeRen.DynamicHeadings.Tests
         {
             string report = getText("/faulty/dynamicheadings/checkconfig.aspx");
 
-            Assert.StartsWith("There were '7' error/s.\n", report);
+            Assert.StartsWith("There were '9' error/s.\n", report);
             Assert.Contains("Foreground colour error, using black.", report);
             Assert.Contains("Background colour error, using white.", report);
             Assert.Contains("Font sizing error, using default.", report);
@@ -76,6 +76,8 @@ namespace RenmeRen.DynamicHeadings.Tests
             Assert.Contains("Could not find font family named 'No Such Font'.", report);
             Assert.Contains("Padding error, using default. Error was", report);
             Assert.Contains("Incorrect padding format, should be 2 or 4 ints. Was 3 ints.", report);
+            Assert.Contains("Unknown colour name 'LightRed'.", report);
+            Assert.Contains("Unknown colour name ''.", report);
 
             // faulty: black (fallback) on Yellow in the default font, padding "3 x 5 7" read as 3 0 5 7
             Bitmap heading = getImage("/faulty/images/headers/faulty/Some Text.aspx");
@@ -85,6 +87,11 @@ namespace RenmeRen.DynamicHeadings.Tests
             Assert.True(hasColor(heading, Color.Black));
             Assert.Equal(new Size(plain.Width + 7, plain.Height + 8), heading.Size);
             assertShifted(plain, heading, 7, 3);
+
+            // names: an unknown colour name and an empty one fall back to black on white
+            Bitmap names = getImage("/faulty/images/headers/names/Some Text.aspx");
+            Assert.Equal(Color.White.ToArgb(), names.GetPixel(0, 0).ToArgb());
+            Assert.True(hasColor(names, Color.Black));
         }
 
         [Fact]

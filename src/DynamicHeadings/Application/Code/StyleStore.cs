@@ -218,6 +218,10 @@ namespace RenmeRen.DynamicHeadings
                 else
                 {
                     result = System.Drawing.Color.FromName(foreColorSetting);
+                    if (!result.IsKnownColor)
+                    {
+                        throw new ArgumentException(String.Format("Unknown colour name '{0}'.", foreColorSetting));
+                    }
                 }
             }
             catch (Exception ex)
@@ -240,6 +244,10 @@ namespace RenmeRen.DynamicHeadings
                 else
                 {
                     result = Color.FromName(backgroundColorSetting);
+                    if (!result.IsKnownColor)
+                    {
+                        throw new ArgumentException(String.Format("Unknown colour name '{0}'.", backgroundColorSetting));
+                    }
                 }
             }
             catch (Exception ex)

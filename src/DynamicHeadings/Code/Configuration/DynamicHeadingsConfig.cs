@@ -22,7 +22,7 @@ namespace RenmeRen.DynamicHeadings.Configuration
             get { return (FontCollection)this["fonts"]; }
         }
 
-        [System.Configuration.ConfigurationProperty("styles", IsDefaultCollection = true)]
+        [System.Configuration.ConfigurationProperty("styles")]
         public StyleCollection Styles
         {
             get { return (StyleCollection)this["styles"]; }
