@@ -99,7 +99,7 @@ namespace RenmeRen.DynamicHeadings
             string name = _defaultStyleName;
             headingStyle.ForeColor = Color.Black;
             headingStyle.BackgroundColor = Color.White;
-            headingStyle.Font = new Font(_defaultFontFamily, _defaultFontSize, FontStyle.Regular);
+            headingStyle.Font = new Font(_defaultFontFamily, _defaultFontSize, _defaultFontStyle);
             headingStyle.PaddingTop = headingStyle.PaddingRight = headingStyle.PaddingBottom = headingStyle.PaddingLeft = 0;
             _styleHolder.Add(name, headingStyle);
         }
@@ -190,7 +190,7 @@ namespace RenmeRen.DynamicHeadings
 
         private FontStyle getFontStyle(string fontStyleSetting)
         {
-            FontStyle result = FontStyle.Regular;
+            FontStyle result = _defaultFontStyle;
             if (fontStyleSetting != string.Empty)
             {
                 try
