@@ -96,12 +96,11 @@ namespace RenmeRen.DynamicHeadings
         private void loadDefaultStyle()
         {
             HeadingStyle headingStyle = new HeadingStyle();
-            string name = _defaultStyleName;
             headingStyle.ForeColor = Color.Black;
             headingStyle.BackgroundColor = Color.White;
             headingStyle.Font = new Font(_defaultFontFamily, _defaultFontSize, _defaultFontStyle);
             headingStyle.PaddingTop = headingStyle.PaddingRight = headingStyle.PaddingBottom = headingStyle.PaddingLeft = 0;
-            _styleHolder.Add(name, headingStyle);
+            _styleHolder.Add(_defaultStyleName, headingStyle);
         }
 
         private void loadStyle(StyleElement styleElement)

@@ -117,8 +117,7 @@ namespace RenmeRen.DynamicHeadings.Handlers
             {
                 if (o is byte[])
                 {
-                    byte[] imageBytes = (byte[])o;
-                    return imageBytes;
+                    return (byte[])o;
                 }
                 cache.Remove(cacheKey);
             }
